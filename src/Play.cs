@@ -1754,6 +1754,7 @@ public class Play : MonoBehaviour {
     public void cEffBom()
     {
         effBom.SetActive(true);
+        effBom.GetComponent<effBombCtr>()._runAnim();
         Invoke("calSoundBom",0.05f);
         string[] arPos= nmeBomTo.Split(char.Parse("-"));
         byte px = 0, py = 0;

@@ -42,8 +42,8 @@ public class Sqp1Ctr : MonoBehaviour
     void ac(TrackEntry trackEntry)
     {
         // When the animation ends, the grid square shows its filled overlay (child 1), but only if
-        // the square is still occupied (type 1).
-        if (obs.GetComponent<SqrCTR>()._type == 1)
+        // the square is still occupied.
+        if (obs.GetComponent<SqrCtr>().CO)
         {
             obs.transform.GetChild(1).gameObject.SetActive(true);
         }

@@ -28,7 +28,7 @@ public class effBombCtr : MonoBehaviour
         skl.timeScale = 0;
         // The animation is rewound and timescale zeroed so the next run starts from the first
         // frame.
-        Play.instance.cgo(0f);
+        Play.instance.callCh();
         skl.state.SetAnimation(0, "anim01", false);
         gameObject.SetActive(false);
     }

@@ -39,9 +39,8 @@ public class effComboCtr : MonoBehaviour
                 _numi = 100;
                 break;
         }
-        Play.instance._COIN += _numi;
-        // The coin label is refreshed here, since _COIN is changed directly.
-        Play.instance.tx_coin.GetComponent<UnityEngine.UI.Text>().text = string.Empty + Play.instance._COIN;
+        PlayerPrefs.SetInt(GameLoad._COIN, PlayerPrefs.GetInt(GameLoad._COIN) + _numi);
+        Play.instance.setTx(4);
     }
 
     void ac(TrackEntry trackEntry)
