@@ -74,7 +74,8 @@ public class BlockHoldCtr : MonoBehaviour
                 n++;
             }
         }
-        setReturnBlock(1);
+        transform.position = _xyStart;
+        transform.GetChild(0).transform.localScale = new Vector3(0.6f, 0.6f, 0.6f);
     }
 
     /// <summary>
@@ -98,8 +99,10 @@ public class BlockHoldCtr : MonoBehaviour
                 transform.GetChild(0).transform.localScale = new Vector3(0.6f, 0.6f, 0.6f);
                 break;
             case 1:
+                // Back in its slot, the piece can be picked up again.
                 transform.position = _xyStart;
                 transform.GetChild(0).transform.localScale = new Vector3(0.6f, 0.6f, 0.6f);
+                Play.instance.onPlay = true;
                 break;
             case 2:
                 transform.GetChild(0).transform.localScale = Vector3.one;
