@@ -5,11 +5,6 @@ using UnityEngine;
 
 namespace GoogleMobileAds.Api
 {
-    public static class MobileAds
-    {
-        public static void Initialize(string appId) => Engine.Write("ads: initialized");
-    }
-
     public class AdRequest
     {
         public class Builder
@@ -29,11 +24,6 @@ namespace GoogleMobileAds.Api
     {
         public string Type { get; set; }
         public double Amount { get; set; }
-    }
-
-    public class AdFailedToLoadEventArgs : EventArgs
-    {
-        public string Message { get; set; }
     }
 
     public class BannerView
@@ -73,7 +63,6 @@ namespace GoogleMobileAds.Api
 
         public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed;
         public event EventHandler<Reward> OnAdRewarded;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
         public void LoadAd(AdRequest request, string adUnitId) { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); }
         public bool IsLoaded() => loaded;

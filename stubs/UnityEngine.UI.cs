@@ -11,8 +11,6 @@ namespace UnityEngine.Events
     {
         internal readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public virtual void Invoke() { foreach (var c in calls.ToArray()) c(); }
     }
 }
