@@ -14,8 +14,6 @@ public static class Scenes
     public static readonly Vector2 HoldBox = new Vector2(5.75f, -6.5f);
     public const float HoldBoxSize = 1.5f;
 
-    public static Vector2 SquarePos(int j, int k) => new Vector2(BoardX + (j - 4.5f) * GameLoad.space, BoardY + (4.5f - k) * GameLoad.space);
-
     static bool registered;
 
     public static void Register()

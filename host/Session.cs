@@ -33,12 +33,6 @@ public class Session : IDisposable
 
     public void Dispose() => Engine.Log -= onLog;
 
-    public void RunAll(TextReader input)
-    {
-        string line;
-        while ((line = input.ReadLine()) != null) Run(line);
-    }
-
     static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
     // One command: wait S | down X Y | move X Y | up X Y | click PATH | type PATH TEXT | pause |
