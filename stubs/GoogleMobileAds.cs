@@ -31,16 +31,15 @@ namespace GoogleMobileAds.Api
         readonly AdPosition position;
         public BannerView(string adUnitId, AdSize adSize, AdPosition position) { this.position = position; }
         public void LoadAd(AdRequest request) => Engine.Write("ads: banner shown at " + position.ToString().ToLowerInvariant());
-        public void Hide() => Engine.Write("ads: banner hidden");
         public void Destroy() => Engine.Write("ads: banner removed");
     }
 
     public class InterstitialAd
     {
         bool loaded;
-        public event EventHandler<EventArgs> OnAdLoaded, OnAdClosed;
+        public event EventHandler<EventArgs> OnAdClosed;
         public InterstitialAd(string adUnitId) { }
-        public void LoadAd(AdRequest request) { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); }
+        public void LoadAd(AdRequest request) => loaded = true;
         public bool IsLoaded() => loaded;
 
         public void Show()
@@ -51,7 +50,6 @@ namespace GoogleMobileAds.Api
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
 
-        public void Destroy() => loaded = false;
     }
 
     public class RewardBasedVideoAd
@@ -61,10 +59,10 @@ namespace GoogleMobileAds.Api
         public static RewardBasedVideoAd Instance => instance ??= new RewardBasedVideoAd();
         internal static void Clear() => instance = null;
 
-        public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed;
+        public event EventHandler<EventArgs> OnAdClosed;
         public event EventHandler<Reward> OnAdRewarded;
 
-        public void LoadAd(AdRequest request, string adUnitId) { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); }
+        public void LoadAd(AdRequest request, string adUnitId) => loaded = true;
         public bool IsLoaded() => loaded;
 
         public void Show()
@@ -72,7 +70,6 @@ namespace GoogleMobileAds.Api
             if (!loaded) return;
             loaded = false;
             Engine.Write("ads: reward video shown");
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdRewarded?.Invoke(this, new Reward { Type = "coins", Amount = 1 });
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
