@@ -908,6 +908,8 @@ public class Play : MonoBehaviour {
                 arObEat[leng].GetComponent<SqrCtr>().setConfigSqr(0);
                 StartCoroutine(tiepCheckEat(sw,0.03f,leng+1));
             }
+            else if (live)
+                saveGame();
         }
         else
         {
@@ -1019,10 +1021,10 @@ public class Play : MonoBehaviour {
         }
         else
         {
+            saveGame();
             checkQuest();
             if (live)
             {
-                saveGame();
                 textOver.SetActive(false);
                 if(!getGift)
                  PopupCtr.instance.checkOnPlay();
