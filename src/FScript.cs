@@ -44,7 +44,10 @@ public class FScript : MonoBehaviour {
         if (Play.instance.typeGift == 0)
             Play.instance.cEffBom();
         else
+        {
             Play.instance.Invoke("callGift", 0.5f);
+            Play.instance.setAtBtVD(true);
+        }
     }
 
     void HandleRewardBasedVideoClosed(object sender, EventArgs args)
