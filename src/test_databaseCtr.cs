@@ -13,6 +13,7 @@ public class test_databaseCtr : MonoBehaviour {
     private void Start()
     {
         bt_save.GetComponent<Button>().onClick.AddListener(() => {
+            writeNewUser("vl", ip_data.GetComponent<InputField>().text);
         });
         bt_load.GetComponent<Button>().onClick.AddListener(() => {
             load();
