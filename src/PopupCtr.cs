@@ -113,6 +113,7 @@ public class PopupCtr : MonoBehaviour
         }
         else
         {
+            on = false;
             // With two or more panels, the one about to close is moved out from under BGR and the
             // one below is scaled back from 0.3 to 1 and returned to BGR, undoing what
             // setElementButton did when it was covered.
@@ -149,6 +150,7 @@ public class PopupCtr : MonoBehaviour
                  {
                      Destroy(nPanel[nPanel.Count - 1]);
                      nPanel.RemoveAt(nPanel.Count - 1);
+                     on = true;
                      finishOff();
                  });
             }
@@ -382,7 +384,8 @@ public class PopupCtr : MonoBehaviour
             nPanel[nPanel.Count - 2].transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
             nPanel[nPanel.Count - 2].transform.SetParent(emt.transform);
         }
-        // on becomes true only here, after the 0.4 s slide-in, which unlocks all button handlers.
+        // on becomes true here, after the 0.4 s slide-in, and after a close's fly-out; it unlocks
+        // all button handlers.
         nPanel[nPanel.Count - 1].transform.DOLocalMoveY(0, 0.4f).SetEase(Ease.OutBack).OnComplete(() =>
          {
              on = true;
@@ -453,7 +456,7 @@ public class PopupCtr : MonoBehaviour
     }
     /// <summary>
     /// Closes dialogs according to tpe; it does nothing while on is false, including during
-    /// slide-in.
+    /// slide-in and fly-out.
     /// </summary>
     public void exitPoup(int tpe)
     {
