@@ -1716,7 +1716,7 @@ public class Play : MonoBehaviour {
             if (arBlocHold[j].GetComponent<BlockHoldCtr>().Exist > 0)
             {
                 if (arBlocHold[j].GetComponent<BlockHoldCtr>()._typ == 2)
-                    pig = 0;
+                    pig--;
                 if (arBlocHold[j].GetComponent<BlockHoldCtr>()._typ > 2)
                     boss--;
                 arBlocHold[j].GetComponent<BlockHoldCtr>().Exist = 0;

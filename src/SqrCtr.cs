@@ -99,7 +99,7 @@ public class SqrCtr : MonoBehaviour
                     this.COL = 0;
                     this.CO = false;
                     svDtThTh(2);
-                    Play.instance.pig = 0;
+                    Play.instance.pig --;
                     Play.instance.showCoin(this.transform.position, 2);
                 }
                 this._typp = 0;
