@@ -46,11 +46,14 @@ public class test1Ctr : MonoBehaviour {
         PlayGamesClientConfiguration config = new PlayGamesClientConfiguration.Builder().EnableSavedGames().Build();
         PlayGamesPlatform.InitializeInstance(config);
         PlayGamesPlatform.Activate();
-        // The success flag is not checked, so the login state and label change even when
-        // authentication fails. A load follows straight away.
+        // The login state and label change only when authentication succeeds. A load follows
+        // straight away.
         Social.localUser.Authenticate((bool success) => {
-            isLogin = true;
-            bt_login.transform.GetChild(0).GetComponent<Text>().text = "Sing out!";
+            if (success)
+            {
+                isLogin = true;
+                bt_login.transform.GetChild(0).GetComponent<Text>().text = "Sing out!";
+            }
             LoadOrSaveData("LOAD", "cloudData01");
         });
         

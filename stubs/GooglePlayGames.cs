@@ -1,7 +1,8 @@
-// Stand-in for Google Play Games (GooglePlayGames, .BasicApi, .BasicApi.SavedGame): sign-in always
-// succeeds; leaderboards keep the best score per board in memory; saved games are kept in the
-// file "<PlayerPrefs file>.saves" (one "name base64" line each). A conflict happens only when a
-// test sets one with PlayGamesPlatform.SetConflict(name, otherData).
+// Stand-in for Google Play Games (GooglePlayGames, .BasicApi, .BasicApi.SavedGame): sign-in
+// succeeds unless a test cancels it with PlayGamesPlatform.CancelNextSignIn(); leaderboards keep
+// the best score per board in memory; saved games are kept in the file "<PlayerPrefs file>.saves"
+// (one "name base64" line each). A conflict happens only when a test sets one with
+// PlayGamesPlatform.SetConflict(name, otherData).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -68,6 +69,7 @@ namespace GooglePlayGames
         static PlayGamesPlatform instance;
         static readonly Dictionary<string, long> best = new Dictionary<string, long>();
         static readonly Dictionary<string, byte[]> conflicts = new Dictionary<string, byte[]>();
+        static bool cancelNext;
         bool signedIn;
 
         public static PlayGamesPlatform Instance => instance ??= new PlayGamesPlatform();
@@ -77,7 +79,10 @@ namespace GooglePlayGames
         // Test hook: the next open of that save meets this other device's data.
         public static void SetConflict(string name, byte[] otherData) => conflicts[name] = otherData;
 
-        internal static void Clear() { instance = null; best.Clear(); conflicts.Clear(); }
+        // Test hook: the user cancels the next sign-in.
+        public static void CancelNextSignIn() => cancelNext = true;
+
+        internal static void Clear() { instance = null; best.Clear(); conflicts.Clear(); cancelNext = false; }
 
         public ILocalUser localUser => this;
         public bool authenticated => signedIn;
@@ -85,6 +90,12 @@ namespace GooglePlayGames
 
         public void Authenticate(Action<bool> callback)
         {
+            if (cancelNext)
+            {
+                cancelNext = false;
+                callback?.Invoke(false);
+                return;
+            }
             if (!signedIn) Engine.Write("play games: signed in");
             signedIn = true;
             callback?.Invoke(true);
