@@ -85,7 +85,7 @@ public class BlockCheckCtr : MonoBehaviour
                     _arrBlock[n].GetComponent<BoxCollider2D>().enabled = true;
                     _arrBlock[n].SetActive(true);
                     //hien kiem tra
-                    otest[i, j] = _arrBlock[num];
+                    otest[i, j] = _arrBlock[n];
                     num++;
                 }
                 else

@@ -69,9 +69,10 @@ public class BlockCtr : MonoBehaviour
 
     public void _creatBlock(int nCr)
     {
-        // Scale is reset to 1 before building because cell positions are world-space. At the end
-        // the parent is shrunk to .03 to match the cells' local scale of 112.
+        // Scale and turn are reset before building because cell positions are world-space. At the
+        // end the parent is shrunk to .03 to match the cells' local scale of 112.
         transform.GetChild(0).transform.localScale = new Vector2(1, 1);
+        transform.GetChild(0).transform.localRotation = Quaternion.identity;
         _num = 0;
         string[] str1 = sqxAct.Split(char.Parse("_"));
 
@@ -147,8 +148,6 @@ public class BlockCtr : MonoBehaviour
             }
         }
 
-        // Rotate is cumulative, so rebuilding the same object adds another turn on top of the
-        // earlier one.
         transform.GetChild(0).transform.Rotate(new Vector3(0, 0, Play.instance._dir[_dirCur]));
         transform.GetChild(0).transform.localScale = new Vector3(.03f, .03f, .03f);
     }
