@@ -1992,8 +1992,8 @@ public class Play : MonoBehaviour {
 
     }
     /// <summary>
-    /// Fetches a CSV with one row per line, drops the rows that contain this app's identifier, and
-    /// compares the second field of the first row left with the app version.
+    /// Fetches a CSV with one row per line, keeps the rows that contain this app's identifier, and
+    /// compares the second field of the first of them with the app version.
     /// </summary>
     IEnumerator check_update()
     {
@@ -2003,7 +2003,7 @@ public class Play : MonoBehaviour {
         {
             string[] str;
             string[] arStr = www1.text.Split('\n');
-            arStr = arStr.Where(val => !val.Contains(Application.identifier)).ToArray();
+            arStr = arStr.Where(val => val.Contains(Application.identifier)).ToArray();
 
             int vt = 0;
             str = arStr[vt].Split(char.Parse(","));
