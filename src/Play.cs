@@ -1585,7 +1585,7 @@ public class Play : MonoBehaviour {
         {
             if (PlayerPrefs.GetInt(GameLoad._POINT) != 6)
             {
-                FirebaseAnalytics.LogEvent(("scoreUp_100000"), "percent", 1);
+                FirebaseAnalytics.LogEvent(("scoreUp_500000"), "percent", 1);
                 PlayerPrefs.SetInt(GameLoad._POINT, 6);
             }
         }
