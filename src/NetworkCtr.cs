@@ -22,7 +22,7 @@ public class NetworkCtr : MonoBehaviour
         {
             if (!instance)
             {
-                instance = new NetworkCtr();
+                instance = new GameObject("NetworkCtr").AddComponent<NetworkCtr>();
             }
             return instance;
         }
@@ -110,6 +110,8 @@ public class NetworkCtr : MonoBehaviour
     public void RequestInterstitial()
     {
         string adUnitId = "YOUR_INTERSTITIAL_AD_UNIT_ID";
+        if (interstitial != null)
+            interstitial.Destroy();
         interstitial = new InterstitialAd(adUnitId);
 
         AdRequest request = new AdRequest.Builder().Build();

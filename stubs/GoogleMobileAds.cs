@@ -50,6 +50,7 @@ namespace GoogleMobileAds.Api
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
 
+        public void Destroy() { loaded = false; OnAdClosed = null; }
     }
 
     public class RewardBasedVideoAd
