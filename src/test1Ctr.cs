@@ -127,11 +127,11 @@ public class test1Ctr : MonoBehaviour {
     void ResolveConflict(IConflictResolver resolver, ISavedGameMetadata original, byte[] originalData, ISavedGameMetadata unmerged, byte[] unmergedData)
     {
         // When one side has no data, the other side is kept.
-        if (originalData == null)
+        if (originalData == null || originalData.Length == 0)
         {
             resolver.ChooseMetadata(unmerged);
         }
-        else if (unmergedData == null)
+        else if (unmergedData == null || unmergedData.Length == 0)
         {
             resolver.ChooseMetadata(original);
         }
