@@ -118,7 +118,7 @@ public class NetworkCtr : MonoBehaviour
         interstitial.LoadAd(request);
 
         // Each new interstitial gets its own close handler, which loads the next ad.
-        interstitial.OnAdClosed += new EventHandler<EventArgs>(OnInterstitialClosed);
+        interstitial.OnAdClosed += OnInterstitialClosed;
     }
     /// <summary>
     /// Loads a fresh interstitial after each close, so one is ready for the next ShowInterstitial.

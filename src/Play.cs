@@ -253,7 +253,7 @@ public class Play : MonoBehaviour {
         // When the effect reaches the gift bar, each arrival adds 0.002 to the fill, so 500
         // arrivals make a full bar. The gift opens only after the last pending effect lands (ddm
         // reaches 0).
-        ob_eff2[no].transform.DOPath(waypoints, getDistance((Vector2)ob.transform.position, (Vector2)UI.transform.GetChild(1).transform.GetChild(0).transform.position), PathType.CatmullRom, PathMode.Full3D, 10).SetEase(Ease.InCirc).OnComplete(() =>
+        ob_eff2[no].transform.DOPath(waypoints, getDistance(ob.transform.position, UI.transform.GetChild(1).transform.GetChild(0).transform.position), PathType.CatmullRom, PathMode.Full3D, 10).SetEase(Ease.InCirc).OnComplete(() =>
         {
             // offting stops a new run of score sounds from starting while one is already playing
             // for this batch.
@@ -373,7 +373,7 @@ public class Play : MonoBehaviour {
             UI.transform.GetChild(1).transform.GetChild(3).transform.position
             };
 
-                arImCoin[ntt].transform.DOPath(waypoints, getDistance((Vector2)arImCoin[ntt].transform.position, (Vector2)UI.transform.GetChild(1).transform.GetChild(3).transform.position), PathType.CatmullRom, PathMode.Full3D, 10).SetEase(Ease.Linear).OnComplete(() => {
+                arImCoin[ntt].transform.DOPath(waypoints, getDistance(arImCoin[ntt].transform.position, UI.transform.GetChild(1).transform.GetChild(3).transform.position), PathType.CatmullRom, PathMode.Full3D, 10).SetEase(Ease.Linear).OnComplete(() => {
 
                     PlayerPrefs.SetInt(GameLoad._COIN, PlayerPrefs.GetInt(GameLoad._COIN)+coi);
                     FScript._play(AudioCtr.instance.coinBay);
@@ -465,7 +465,7 @@ public class Play : MonoBehaviour {
                 {
                     for (int k = 0; k < 3; k++)
                     {
-                        arChB[j, k] = Instantiate(prImg, (Vector2)new Vector2(boxCh.transform.position.x - 2 * spa / 2 + j * spa, boxCh.transform.position.y + 2 * spa / 2 - k * spa), Quaternion.identity);
+                        arChB[j, k] = Instantiate(prImg, new Vector2(boxCh.transform.position.x - 2 * spa / 2 + j * spa, boxCh.transform.position.y + 2 * spa / 2 - k * spa), Quaternion.identity);
                         arChB[j, k].transform.SetParent(boxCh.transform);
                         arChB[j, k].transform.localScale = new Vector3(100, 100, 100);
                         posChb[j, k] = arChB[j, k].transform.localPosition;
@@ -481,7 +481,7 @@ public class Play : MonoBehaviour {
             {
                 if (!lok)
                 {
-                    arSqr[j, k] = Instantiate(prSqr, (Vector2)new Vector2(boxSqr.transform.position.x - (edgeB - 1) * spa / 2 + j * spa, boxSqr.transform.position.y + (edgeB - 1) * spa / 2 - k * spa), Quaternion.identity);
+                    arSqr[j, k] = Instantiate(prSqr, new Vector2(boxSqr.transform.position.x - (edgeB - 1) * spa / 2 + j * spa, boxSqr.transform.position.y + (edgeB - 1) * spa / 2 - k * spa), Quaternion.identity);
                     arSqr[j, k].transform.SetParent(boxSqr.transform);
                     arSqr[j, k].transform.localScale = Vector3.one;
                     arSqr[j, k].transform.position = new Vector3(arSqr[j, k].transform.position.x, arSqr[j, k].transform.position.y, 0);
@@ -1145,7 +1145,7 @@ public class Play : MonoBehaviour {
         {
             for (int k = 0; k < 3; k++)
             {
-                GameObject ob = FScript._checkLayer( (Vector3)new Vector2(boxCh.transform.position.x - 2 * spa / 2  + j * spa, boxCh.transform.position.y + 2 * spa / 2  - k * spa),"IMG");
+                GameObject ob = FScript._checkLayer(new Vector2(boxCh.transform.position.x - 2 * spa / 2  + j * spa, boxCh.transform.position.y + 2 * spa / 2  - k * spa),"IMG");
                 if (ob != null)
                 {
                     arSO[j, k] = 1;

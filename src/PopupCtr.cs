@@ -807,7 +807,7 @@ public class PopupCtr : MonoBehaviour
     /// </summary>
     public void callNotifyPn(string title)
     {
-        GameObject a = (GameObject)Instantiate(prTbTx, this.transform.position,
+        GameObject a = Instantiate(prTbTx, this.transform.position,
                      Quaternion.identity);
         a.transform.SetParent(this.gameObject.transform);
         a.transform.localScale = Vector3.one;

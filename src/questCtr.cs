@@ -70,7 +70,7 @@ public class questCtr : MonoBehaviour
                 }
             }
             
-            GameObject gbb = Instantiate(this.prImIcon) as GameObject;
+            GameObject gbb = Instantiate(this.prImIcon);
             // Reached when the best score meets the target; for example, target 500 with best 620
             // counts as reached.
             if(int.Parse(arTab[1]) <= PlayerPrefs.GetInt(GameLoad._BEST))
@@ -148,7 +148,7 @@ public class questCtr : MonoBehaviour
                     }
                 }
             }
-            GameObject gbb = Instantiate(this.prImIcon) as GameObject;
+            GameObject gbb = Instantiate(this.prImIcon);
             // _vlTThap[0] holds the unlocked-square count that SqrCtr.svDtThTh keeps up to date.
             if(int.Parse(arTab[1]) <= GameLoad._vlTThap[0])
             {
@@ -216,7 +216,7 @@ public class questCtr : MonoBehaviour
                     }
                 }
             }
-            GameObject gbb = Instantiate(this.prImIcon) as GameObject;
+            GameObject gbb = Instantiate(this.prImIcon);
             // Animal-face quests are checked against _vlTThap[1].
             if(int.Parse(arTab[1]) <= GameLoad._vlTThap[1])
             {
@@ -284,7 +284,7 @@ public class questCtr : MonoBehaviour
                     }
                 }
             }
-            GameObject gbb = Instantiate(this.prImIcon) as GameObject;
+            GameObject gbb = Instantiate(this.prImIcon);
             // Pig quests are checked against _vlTThap[2].
             if(int.Parse(arTab[1]) <= GameLoad._vlTThap[2])
             {
