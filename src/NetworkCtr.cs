@@ -39,7 +39,7 @@ public class NetworkCtr : MonoBehaviour
     }
 
     /** firebase dependent */
-    Firebase.DependencyStatus dependencyStatus = Firebase.DependencyStatus.UnavailableOther;
+    DependencyStatus dependencyStatus = DependencyStatus.UnavailableOther;
 
     /// <summary>
     /// Signs in first, then wires Firebase messaging and logs the login event. Ads are requested
@@ -51,8 +51,8 @@ public class NetworkCtr : MonoBehaviour
         SignIn();
         Facebook.Unity.FB.Init();
         /** firebase */
-        Firebase.Messaging.FirebaseMessaging.TokenReceived += this.OnTokenReceived;
-        Firebase.Messaging.FirebaseMessaging.MessageReceived += this.OnMessageReceived;
+        FirebaseMessaging.TokenReceived += this.OnTokenReceived;
+        FirebaseMessaging.MessageReceived += this.OnMessageReceived;
         FirebaseAnalytics.LogEvent(FirebaseAnalytics.EventLogin);
 
         /** ad */

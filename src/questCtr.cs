@@ -10,12 +10,12 @@ using UnityEngine.UI;
 public class questCtr : MonoBehaviour 
 {
     [SerializeField]
-    private UnityEngine.GameObject prImIcon;
-    private UnityEngine.GameObject boxTab;
+    private GameObject prImIcon;
+    private GameObject boxTab;
     [SerializeField]
-	private UnityEngine.Sprite[] bgIcon = new UnityEngine.Sprite[3];
+	private Sprite[] bgIcon = new Sprite[3];
 	[SerializeField]
-    private UnityEngine.Color[] clText = new UnityEngine.Color[2] ;
+    private Color[] clText = new Color[2] ;
     [SerializeField]
     private GameObject[] arTabDo;
     /// <summary>

@@ -71,7 +71,7 @@ public class test1Ctr : MonoBehaviour {
             if (sw == "SAVE")
                 isSaving = true;
             ((PlayGamesPlatform)Social.Active).SavedGame.OpenWithManualConflictResolution(name_save,
-                GooglePlayGames.BasicApi.DataSource.ReadCacheOrNetwork,
+                DataSource.ReadCacheOrNetwork,
                 true, ResolveConflict, OnSavedGameOpened);
         }
     }
