@@ -726,7 +726,7 @@ public class Play : MonoBehaviour {
             // every cell to be on the board.
             if (nS > 0 && nS == nS1)
             {
-                int mx = 10, my = 10, mx1=0,my1=0;
+                int mx = edgeB, my = edgeB, mx1=0,my1=0;
                 if (Octer)
                 {
                     Octer.GetComponent<SqrCtr>()._typp = ojecHold.GetComponent<BlockHoldCtr>()._typ;
@@ -1512,9 +1512,9 @@ public class Play : MonoBehaviour {
         PlayerPrefs.SetString(GameLoad._BLOCK, FScript.arrJoin(GameLoad._BLOCKARR, "_"));
 
         byte no = 0;
-        for (int j = 0; j < 10; j++)
+        for (int j = 0; j < edgeB; j++)
         {
-            for (int k = 0; k < 10; k++)
+            for (int k = 0; k < edgeB; k++)
             {
                 string blData = "0,0,0,0";
                 if (arSqr[j, k].GetComponent<SqrCtr>().CO)
