@@ -2001,12 +2001,10 @@ public class Play : MonoBehaviour {
         yield return www1;
         if (string.IsNullOrEmpty(www1.error))
         {
-            string[] str;
             string[] arStr = www1.text.Split('\n');
             arStr = arStr.Where(val => val.Contains(Application.identifier)).ToArray();
 
-            int vt = 0;
-            str = arStr[vt].Split(char.Parse(","));
+            string[] str = arStr[0].Split(char.Parse(","));
             if (float.Parse(str[1]) != float.Parse(Application.version))
             {
                 StartCoroutine(callUpdateShow(str[1]));
