@@ -253,7 +253,7 @@ public class Play : MonoBehaviour {
         // When the effect reaches the gift bar, each arrival adds 0.002 to the fill, so 500
         // arrivals make a full bar. The gift opens only after the last pending effect lands (ddm
         // reaches 0).
-        ob_eff2[no].transform.DOPath(waypoints, getDistance(ob.transform.position, UI.transform.GetChild(1).transform.GetChild(0).transform.position), PathType.CatmullRom, PathMode.Full3D, 10).SetEase(Ease.InCirc).OnComplete(() =>
+        ob_eff2[no].transform.DOPath(waypoints, getFlyTime(ob.transform.position, UI.transform.GetChild(1).transform.GetChild(0).transform.position), PathType.CatmullRom, PathMode.Full3D, 10).SetEase(Ease.InCirc).OnComplete(() =>
         {
             // offting stops a new run of score sounds from starting while one is already playing
             // for this batch.
@@ -373,7 +373,7 @@ public class Play : MonoBehaviour {
             UI.transform.GetChild(1).transform.GetChild(3).transform.position
             };
 
-                arImCoin[ntt].transform.DOPath(waypoints, getDistance(arImCoin[ntt].transform.position, UI.transform.GetChild(1).transform.GetChild(3).transform.position), PathType.CatmullRom, PathMode.Full3D, 10).SetEase(Ease.Linear).OnComplete(() => {
+                arImCoin[ntt].transform.DOPath(waypoints, getFlyTime(arImCoin[ntt].transform.position, UI.transform.GetChild(1).transform.GetChild(3).transform.position), PathType.CatmullRom, PathMode.Full3D, 10).SetEase(Ease.Linear).OnComplete(() => {
 
                     PlayerPrefs.SetInt(GameLoad._COIN, PlayerPrefs.GetInt(GameLoad._COIN)+coi);
                     FScript._play(AudioCtr.instance.coinBay);
@@ -410,7 +410,7 @@ public class Play : MonoBehaviour {
     /// <summary>
     /// Flight time grows with distance in steps: under 2 takes 0.9s, and 6 or more takes 1.6s.
     /// </summary>
-    float getDistance(Vector2 a,Vector2 b)
+    float getFlyTime(Vector2 a,Vector2 b)
     {
         float time = 0.9f;
         float dis = Vector2.Distance(a,b);
@@ -654,7 +654,7 @@ public class Play : MonoBehaviour {
                             boxh.transform.GetChild(2).transform.GetChild(1).gameObject.SetActive(true);
 
                             int ch = boxh.transform.GetChild(2).GetComponent<BlockHoldCtr>().Exist;
-                            int cl = boxh.transform.GetChild(2).GetComponent<BlockHoldCtr>()._blockCur;
+                            int blc = boxh.transform.GetChild(2).GetComponent<BlockHoldCtr>()._blockCur;
                             int dr = boxh.transform.GetChild(2).GetComponent<BlockHoldCtr>()._dirCur;
                             int col = boxh.transform.GetChild(2).GetComponent<BlockHoldCtr>()._ncl;
                             int oc = boxh.transform.GetChild(2).GetComponent<BlockHoldCtr>()._oClock;
@@ -666,7 +666,7 @@ public class Play : MonoBehaviour {
 
                             ojecHold.GetComponent<BlockHoldCtr>().Exist = ch;
                             ojecHold.GetComponent<BlockHoldCtr>()._typ = _typ;
-                            ojecHold.GetComponent<BlockHoldCtr>().createBlockH(cl, dr, col, oc);
+                            ojecHold.GetComponent<BlockHoldCtr>().createBlockH(blc, dr, col, oc);
                             ojecHold.GetComponent<BlockHoldCtr>().setReturnBlock(1);
                             
                             Invoke("saveGame", 0.02f);
@@ -1188,7 +1188,7 @@ public class Play : MonoBehaviour {
         for (int j = 0; j < 3; j++)
         {
             ix = 0;
-            bool lok = false;
+            bool keep = false;
             for (int k = 0; k < 3; k++)
             {
 
@@ -1198,10 +1198,10 @@ public class Play : MonoBehaviour {
                     ix++;
                     if (ix > N2)
                         N2 = ix;
-                    lok = true;
+                    keep = true;
                 }
             }
-            if (lok)
+            if (keep)
             {
                 N1++;
             }
@@ -1598,12 +1598,12 @@ public class Play : MonoBehaviour {
     {
         PlayerPrefs.SetInt(GameLoad._SCORE, 0);
         // BDB is saved and restored around this, so the deal sequence is unchanged.
-        int ndb = BDB;
+        int bd = BDB;
         BDB = 10;
-        int ch = Random.Range(0, 5);
+        int col = Random.Range(0, 5);
         for (int j = 0; j < 3; j++)
         {
-            GameLoad._BLOCKARR[j] = "1," + Random.Range(0, 12) + "," + Random.Range(0, 4) + "," + (ch + j) + ",0,0";
+            GameLoad._BLOCKARR[j] = "1," + Random.Range(0, 12) + "," + Random.Range(0, 4) + "," + (col + j) + ",0,0";
         }
 
         GameLoad._BLOCKARR[3] = "0,0,0,0,0,0";
@@ -1615,7 +1615,7 @@ public class Play : MonoBehaviour {
         }
 
         PlayerPrefs.SetString(GameLoad._SQR2, FScript.arrJoin(GameLoad._SQRARR, "_"));
-        BDB = ndb;
+        BDB = bd;
     }
 
     void setButton()

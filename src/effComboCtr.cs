@@ -13,33 +13,33 @@ public class effComboCtr : MonoBehaviour
         skl = GetComponent<SkeletonAnimation>();
         // Coins are granted as soon as the animation starts, not when it finishes.
         skl.timeScale = .4f;
-        int _numi = 0;
+        int coin = 0;
         // Combo tiers 0..4 give 20, 30, 40, 50 or 100 coins. Any other value plays nothing, adds 0
         // and leaves no Complete handler to clean up.
         switch (sw)
         {
             case 0:
                 skl.state.SetAnimation(0, "anim01", false).Complete += ac;
-                _numi = 20;
+                coin = 20;
                 break;
             case 1:
                 skl.state.SetAnimation(0, "anim02", false).Complete += ac;
-                _numi = 30;
+                coin = 30;
                 break;
             case 2:
                 skl.state.SetAnimation(0, "anim03", false).Complete += ac;
-                _numi = 40;
+                coin = 40;
                 break;
             case 3:
                 skl.state.SetAnimation(0, "anim04", false).Complete += ac;
-                _numi = 50;
+                coin = 50;
                 break;
             case 4:
                 skl.state.SetAnimation(0, "anim05", false).Complete += ac;
-                _numi = 100;
+                coin = 100;
                 break;
         }
-        PlayerPrefs.SetInt(GameLoad._COIN, PlayerPrefs.GetInt(GameLoad._COIN) + _numi);
+        PlayerPrefs.SetInt(GameLoad._COIN, PlayerPrefs.GetInt(GameLoad._COIN) + coin);
         Play.instance.setTx(4);
     }
 

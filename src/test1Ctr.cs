@@ -109,8 +109,8 @@ public class test1Ctr : MonoBehaviour {
         // score of 7 is saved as "7".
         string str_data = FScript.arrJoin(cloudData01, "_");
         byte[] Saving = System.Text.Encoding.ASCII.GetBytes(str_data); //update savedata
-        SavedGameMetadataUpdate aaa = new SavedGameMetadataUpdate.Builder().Build(); //data gui kem (Dscription, time)
-        ((PlayGamesPlatform)Social.Active).SavedGame.CommitUpdate(game, aaa, Saving, OnSavedGameDataWritten);
+        SavedGameMetadataUpdate update = new SavedGameMetadataUpdate.Builder().Build(); //data gui kem (Dscription, time)
+        ((PlayGamesPlatform)Social.Active).SavedGame.CommitUpdate(game, update, Saving, OnSavedGameDataWritten);
     }
     void OnSavedGameDataWritten(SavedGameRequestStatus status, ISavedGameMetadata game)
     {
